@@ -188,7 +188,7 @@ namespace Nokia.CareSuite.PlugIns.CrashFilesManager.Tests
         }
 
         [Fact]
-        public void FilesStayWhenTheServerGivesNoUrlsOrRefusesTheUpload()
+        public void FilesStayWhenTheServerGivesNoUrlsOrRefusesTheUploadOrTheyCantBeRead()
         {
             this.Put(this.phone, "00stream.bin", 10);
             this.Put(this.phone, "crash1.bin", 100);
@@ -208,16 +208,29 @@ namespace Nokia.CareSuite.PlugIns.CrashFilesManager.Tests
 
             Assert.Equal(2, Directory.GetFiles(this.crashFolder).Length);
             Assert.Empty(Directory.GetFiles(this.uploads));
+
+            using (new FileStream(Path.Combine(this.crashFolder, "old.bin"), FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                new CrashFilesManager(host, host, host, host, new RecordingSystemHelper(), () => null).ReadAndUploadCrashFilesAsync();
+            }
+
+            Assert.Equal(new[] { "old.bin" }, Directory.GetFiles(this.crashFolder).Select(Path.GetFileName));
+            Assert.Equal(new[] { "crash1.bin" }, Directory.GetFiles(this.uploads).Select(Path.GetFileName));
         }
 
         [Fact]
-        public void SerialNumberIsEmptyWhenTheReadFailsAndNoProductThrows()
+        public void SerialNumberIsEmptyWhenTheReadFailsAndNoProductThrowsOrEndsTheJobs()
         {
             var noImei = new StandInHost(new NameValueCollection(Settings) { ["PhoneImei"] = string.Empty });
             Assert.Equal(string.Empty, new CrashFilesManager(noImei, noImei, noImei, noImei).GetSerialNumber());
 
             var noPhone = new StandInHost(new NameValueCollection(Settings) { ["PhoneFolder"] = Path.Combine(this.phone, "missing") });
             Assert.Throws<InvalidOperationException>(() => new CrashFilesManager(noPhone, noPhone, noPhone, noPhone).GetSerialNumber());
+
+            var jobs = new CrashFilesManager(noPhone, noPhone, noPhone, noPhone, new RecordingSystemHelper(), () => null);
+            jobs.ReadAndUploadCrashFilesAsync();
+            jobs.ReadAndDeleteCrashFilesAsync();
+            Assert.Empty(Directory.GetFiles(this.crashFolder));
         }
 
         /// <summary>

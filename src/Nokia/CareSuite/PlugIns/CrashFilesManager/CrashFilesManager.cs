@@ -178,6 +178,11 @@ namespace Nokia.CareSuite.PlugIns.CrashFilesManager
                 // mobile crash read, no warning is traced.
                 return Array.AsReadOnly(new XFileObject[0]);
             }
+            catch (InvalidOperationException)
+            {
+                // The product was lost since the job began.
+                return Array.AsReadOnly(new XFileObject[0]);
+            }
         }
 
         /// <summary>
@@ -186,9 +191,17 @@ namespace Nokia.CareSuite.PlugIns.CrashFilesManager
         /// <param name="state">Method needs a wait callback. Thisis not used.</param>
         internal void ReadAndUploadCrashFiles(object state)
         {
-            // InitProduct turns a COM failure into InvalidOperationException. Nothing in this
-            // method catches it.
-            this.InitProduct();
+            // InitProduct turns a COM failure into InvalidOperationException. It is traced and
+            // the job ends, as nothing on this pool thread would catch it.
+            try
+            {
+                this.InitProduct();
+            }
+            catch (InvalidOperationException exception)
+            {
+                Tracer<CrashFilesManager>.WriteWarning(exception);
+                return;
+            }
 
             // Read crash files from product and store it to crash file path.
             ReadOnlyCollection<MobileCrashFile> mobileCrashFiles = this.ReadMobileCrashFilesFromProduct(this.crashFilePath);
@@ -236,7 +249,16 @@ namespace Nokia.CareSuite.PlugIns.CrashFilesManager
         /// <param name="state">Method needs a wait callback. This is not used.</param>
         internal void ReadAndDeleteCrashFiles(object state)
         {
-            this.InitProduct();
+            try
+            {
+                this.InitProduct();
+            }
+            catch (InvalidOperationException exception)
+            {
+                Tracer<CrashFilesManager>.WriteWarning(exception);
+                return;
+            }
+
             ReadOnlyCollection<MobileCrashFile> mobileCrashFiles = this.ReadMobileCrashFilesFromProduct(this.crashFilePath);
             if (mobileCrashFiles.Count > 0)
             {
@@ -451,10 +473,10 @@ namespace Nokia.CareSuite.PlugIns.CrashFilesManager
         /// <param name="serverUrl">Crash file server URL.</param>
         private void UploadCrashFile(string fileName, string fullName, string serverUrl)
         {
-            // prepare data
-            MemoryStream dataStream = this.PrepareData(fileName, fullName);
             try
             {
+                // prepare data
+                MemoryStream dataStream = this.PrepareData(fileName, fullName);
                 Tracer<CrashFilesManager>.WriteInformation(
                     "Start uploading the crash file {0}, size ({2}), to the server: {1}",
                     fileName,
@@ -490,6 +512,15 @@ namespace Nokia.CareSuite.PlugIns.CrashFilesManager
                 this.systemHelper.DeleteFile(fullName);
             }
             catch (WebException exception)
+            {
+                Tracer<CrashFilesManager>.WriteWarning(exception);
+            }
+            catch (IOException exception)
+            {
+                // A file that can't be read is kept for a later pass, and the others still go.
+                Tracer<CrashFilesManager>.WriteWarning(exception);
+            }
+            catch (UnauthorizedAccessException exception)
             {
                 Tracer<CrashFilesManager>.WriteWarning(exception);
             }

@@ -44,13 +44,14 @@ namespace Nokia.CareSuite.PlugIns.CrashFilesManager
 
         public void SendDataUsingHttpWebRequest(MemoryStream data)
         {
-            var dataStream = httpWebRequest.GetRequestStream();
-            // ToArray copies the whole buffer regardless of Position; the reset only matters to
-            // other readers.
-            data.Position = 0;
-            
-            dataStream.Write(data.ToArray(), 0, (int)data.Length);
-            dataStream.Close();
+            using (var dataStream = httpWebRequest.GetRequestStream())
+            {
+                // ToArray copies the whole buffer regardless of Position; the reset only matters to
+                // other readers.
+                data.Position = 0;
+
+                dataStream.Write(data.ToArray(), 0, (int)data.Length);
+            }
         }
 
         /// <summary>
