@@ -409,12 +409,12 @@ namespace Nokia.CareSuite.PlugIns.CrashFilesManager
                 return;
             }
 
-            for (int items = 0; items < crashFiles.Count; items++)
+            for (int index = 0; index < crashFiles.Count; index++)
             {
-                CrashFileInfo crashFile = crashFiles[items];
+                CrashFileInfo crashFile = crashFiles[index];
                 // The pairing is by position. File i goes to URL i, so the server's order of URLs
                 // must follow the request.
-                this.UploadCrashFile(crashFile.Name, crashFile.FullName, serverCrashFileUrlList[items]);
+                this.UploadCrashFile(crashFile.Name, crashFile.FullName, serverCrashFileUrlList[index]);
             }
         }
 
@@ -458,10 +458,10 @@ namespace Nokia.CareSuite.PlugIns.CrashFilesManager
                 return;
             }
 
-            for (int items = 0; items < filesList.Count; items++)
+            for (int index = 0; index < filesList.Count; index++)
             {
-                string fileName = Path.GetFileName(filesList[items]);
-                this.UploadCrashFile(fileName, filesList[items], serverCrashFileUrlList[items]);
+                string fileName = Path.GetFileName(filesList[index]);
+                this.UploadCrashFile(fileName, filesList[index], serverCrashFileUrlList[index]);
             }
         }
 
@@ -675,18 +675,18 @@ namespace Nokia.CareSuite.PlugIns.CrashFilesManager
                 case ProxyType.None:
                     return null;
                 case ProxyType.Manual:
-                    var m = proxy as ManualProxy;
-                    if (m == null)
+                    var manualProxy = proxy as ManualProxy;
+                    if (manualProxy == null)
                     {
                         throw new InvalidOperationException("Invalid manual proxy");
                     }
 
                     // Credentials from the manual settings are always attached, and default
                     // credentials are never used.
-                    return new WebProxy(m.Address, m.Port)
+                    return new WebProxy(manualProxy.Address, manualProxy.Port)
                     {
                         UseDefaultCredentials = false,
-                        Credentials = new NetworkCredential(m.UserName, m.Password)
+                        Credentials = new NetworkCredential(manualProxy.UserName, manualProxy.Password)
                     };
                 default:
                     throw new NotSupportedException("Proxy type not supported");
