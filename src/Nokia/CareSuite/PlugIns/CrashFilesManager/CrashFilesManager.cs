@@ -299,15 +299,13 @@ namespace Nokia.CareSuite.PlugIns.CrashFilesManager
         /// <returns>Infromation about the client.</returns>
         private clientInfo GetClientInfo()
         {
-            clientInfo client = new clientInfo()
+            return new clientInfo()
             {
                 ClientName = this.applicationInfo.ApplicationName,
                 ClientVersion = this.applicationInfo.ApplicationVersion,
                 Company = this.applicationInfo.CompanyName,
                 LocalTime = DateTime.Now.ToLongDateString()
             };
-
-            return client;
         }
 
         /// <summary>
