@@ -24,7 +24,7 @@ namespace Nokia.CareSuite.PlugIns.CrashFilesManager
     public sealed class CrashFilesManager : ICrashFilesManager
     {
         /// <summary>
-        ///     Startup file path.
+        ///     Folder that the crash files are saved to.
         /// </summary>
         private readonly string crashFilePath;
 
